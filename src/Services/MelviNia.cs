@@ -37,7 +37,7 @@ namespace Expert.Kassa.Services
                 // request URI.
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/api/login")
+                    BaseAddress = new Uri(Urls.Autorisation)
                 };
                 var content = new StringContent(JsonConvert.SerializeObject(new { username, password }), Encoding.UTF8, "application/json");
                 // SecurityProtocol is a process-wide setting. It is set before each request so
@@ -80,7 +80,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/api/refresh")
+                    BaseAddress = new Uri(Urls.UpdateToken)
                 };
                 var content = new StringContent(JsonConvert.SerializeObject(new { refresh }), Encoding.UTF8, "application/json");
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -158,7 +158,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/cashboxes"),
+                    BaseAddress = new Uri(Urls.ListKassa),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -199,7 +199,7 @@ namespace Expert.Kassa.Services
                 string shift = shiftInt.ToString();
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/shifts"),
+                    BaseAddress = new Uri(Urls.CreateCash),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // Body fields take the variable names, so the payload is
@@ -244,7 +244,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/shifts" + string.Format("/{0}", cashbox)),
+                    BaseAddress = new Uri(Urls.CreateCash + string.Format("/{0}", cashbox)),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // The PUT carries an empty JSON object "{}" as its body; the URI alone selects the
@@ -287,7 +287,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/checks?shift=" + idCash.ToString()),
+                    BaseAddress = new Uri(Urls.CashChecks + idCash.ToString()),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -410,7 +410,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/payments/" + idReests),
+                    BaseAddress = new Uri(Urls.GetPaimentsReestrs + idReests),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -462,7 +462,7 @@ namespace Expert.Kassa.Services
                 List<CashPaidShort> payments = GetPaymentsCheckFromLocalDB(idCheck);
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/check-payments"),
+                    BaseAddress = new Uri(Urls.SaveCheck),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // The payload has the same fields as SaveCheck, so a stored check is sent in the
@@ -516,7 +516,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/checks"),
+                    BaseAddress = new Uri(Urls.SaveCheckByReestr),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // The payload matches SaveCheckByReestr, so a queued register check is sent as it
@@ -576,7 +576,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/checks"),
+                    BaseAddress = new Uri(Urls.SaveCheckByReestr),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // Anonymous-type property names become the JSON field names; renaming a variable
@@ -651,7 +651,7 @@ namespace Expert.Kassa.Services
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/check-payments"),
+                    BaseAddress = new Uri(Urls.SaveCheck),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // return_check and description are serialized even when null.
@@ -698,7 +698,7 @@ account_id, payments, method, return_check, description, null, null);
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/cashboxes/" + kassaId),
+                    BaseAddress = new Uri(Urls.SelectOpenCash + kassaId),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 // This call does not set SecurityProtocol and uses whatever value earlier calls
@@ -777,7 +777,7 @@ account_id, payments, method, return_check, description, null, null);
                 HttpResponseMessage response;
                 // This uses the same cashboxes address as GetKassaList but parses the reply as
                 // settings.
-                client.BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/cashboxes");
+                client.BaseAddress = new Uri(Urls.GetListKassaSettings);
                 client.DefaultRequestHeaders.Add("Authorization", "JWT " + token);
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 response = client.GetAsync(client.BaseAddress).Result;
@@ -964,7 +964,7 @@ account_id, payments, method, return_check, description, null, null);
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/places?org=" + org.ToString()),
+                    BaseAddress = new Uri(Urls.ListPlaceName + org.ToString()),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -1153,7 +1153,7 @@ account_id, payments, method, return_check, description, null, null);
             {
                 HttpClient client = new HttpClient
                 {
-                    BaseAddress = new Uri("https://cashdesk-cloud.example/cashbox/extra-services?org=" + org.ToString()),
+                    BaseAddress = new Uri(Urls.ListTypesOtherPaid + org.ToString()),
                     DefaultRequestHeaders = { { "Authorization", "JWT " + token } }
                 };
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;

@@ -3,8 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Expert.Kassa.Dialogs;
-using Expert.Kassa.Exceptions;
-using Expert.Kassa.ExceptionTypes;
 using Expert.Kassa.Types;
 using Xceed.Wpf.Toolkit;
 
@@ -18,7 +16,7 @@ namespace Expert.Kassa.Views
     public partial class CashCardView : UserControl
     {
         /// <summary>
-        /// None of the menu items in the XAML has a Click handler, so they do nothing when clicked.
+        /// The menu items are bound to the commands of CashCardViewModel, the DataContext.
         /// </summary>
         public CashCardView()
         {
@@ -26,8 +24,8 @@ namespace Expert.Kassa.Views
         }
 
         /// <summary>
-        /// The handler is wired from the XAML and does nothing, so changing the selection has no
-        /// effect.
+        /// The selected row reaches the view model through the SelectedItem binding; this handler
+        /// does nothing.
         /// </summary>
         private void cashListDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

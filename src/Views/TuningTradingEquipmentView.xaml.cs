@@ -2,8 +2,6 @@
 
 using System.Windows;
 using System.Windows.Controls;
-using Expert.Kassa.Controls;
-using Expert.Kassa.Exceptions;
 using Expert.Kassa.Types;
 using Expert.Kassa.Services;
 using Expert.Kassa.Dialogs;

@@ -1,0 +1,7 @@
+namespace Expert.Kassa.Types
+{
+    public class DataCashCheck
+    {
+        public CashCheck Data { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Expert.Kassa.Types
+{
+    public class DataCashChecks
+    {
+        public List<CashCheck> Data { get; set; }
+    }
+}

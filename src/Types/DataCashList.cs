@@ -1,0 +1,7 @@
+namespace Expert.Kassa.Types
+{
+    public class DataCashList
+    {
+        public CashList Data { get; set; }
+    }
+}

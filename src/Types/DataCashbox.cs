@@ -1,0 +1,7 @@
+namespace Expert.Kassa.Types
+{
+    public class DataCashbox
+    {
+        public Cashbox Data { get; set; }
+    }
+}

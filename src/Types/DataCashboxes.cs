@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Expert.Kassa.Types
+{
+    public class DataCashboxes
+    {
+        public List<Cashbox> Data { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Expert.Kassa.Types
+{
+    public class DataKassaSettings
+    {
+        public KassaSettings Data { get; set; }
+    }
+}

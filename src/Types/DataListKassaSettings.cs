@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Expert.Kassa.Types
+{
+    public class DataListKassaSettings
+    {
+        public List<ListKassaSettings> Data { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Expert.Kassa.Types
+{
+    public class DataPaimentsReestr
+    {
+        public PaimentsReestr[] Data { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Expert.Kassa.Types
+{
+    public class DataPlaceName
+    {
+        public List<PlaceName> Data { get; set; }
+    }
+}
