@@ -1,4 +1,8 @@
+using System;
+using System.IO;
 using System.Windows;
+using Expert.Kassa.Model;
+using Expert.Kassa.Util;
 
 namespace Expert.Kassa
 {
@@ -7,5 +11,23 @@ namespace Expert.Kassa
     /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// Creates the tables of the local check database from Schema.sql where they are missing.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            try
+            {
+                using (ApplicationContext db = new ApplicationContext())
+                {
+                    db.Database.ExecuteSqlCommand(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.sql")));
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "App");
+            }
+        }
     }
 }
