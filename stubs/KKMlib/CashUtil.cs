@@ -1,7 +1,8 @@
 // Stand-in for the KKMlib cash register (ШТРИХ or АТОЛ) and its device, which can't be had here.
 // Every document it "prints" is appended as text to KKM_<serial>.txt in the working folder, and
 // the register's counters (last closed shift, checks of the open shift, fiscal documents, shift
-// totals) are kept in KKM_<serial>.state, so they survive a new connection.
+// totals) and the INN it was registered with are kept in KKM_<serial>.state, so they survive a
+// new connection.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -59,19 +60,19 @@ namespace KKMlib
         /// <summary> Номер последней закрытой смены </summary>
         public int GetSessionNo(string serialNumber)
         {
-            return Read(serialNumber)["shift"];
+            return (int)Read(serialNumber)["shift"];
         }
 
         public void PrintXReport(string serialNumber)
         {
-            Dictionary<string, int> state = Read(serialNumber);
+            Dictionary<string, long> state = Read(serialNumber);
             Print(serialNumber, Report("X-ОТЧЕТ", state));
         }
 
         /// <summary> Z-отчет закрывает текущую смену </summary>
         public void PrintZReport(string serialNumber)
         {
-            Dictionary<string, int> state = Read(serialNumber);
+            Dictionary<string, long> state = Read(serialNumber);
             Print(serialNumber, Report("Z-ОТЧЕТ", state));
             state["shift"]++;
             state["checks"] = 0;
@@ -93,11 +94,11 @@ namespace KKMlib
         private Dictionary<string, string> PrintCheck(string serialNumber, string kind, List<string> headerRows, Dictionary<string, decimal> tariffs,
             decimal sumPaid, int type, Dictionary<string, int> depTariffs, string eMail)
         {
-            Dictionary<string, int> state = Read(serialNumber);
+            Dictionary<string, long> state = Read(serialNumber);
             decimal total = tariffs.Values.Sum();
             state["checks"]++;
             state["fd"]++;
-            state[kind == "ПРИХОД" ? "sales" : "refunds"] += (int)Math.Round(total * 100);
+            state[kind == "ПРИХОД" ? "sales" : "refunds"] += (long)Math.Round(total * 100);
             DateTime now = DateTime.Now;
             string fp = ((uint)string.Join("|", serialNumber, state["fd"], total, now.Ticks).GetHashCode()).ToString();
 
@@ -133,7 +134,7 @@ namespace KKMlib
             };
         }
 
-        private static List<string> Report(string name, Dictionary<string, int> state)
+        private static List<string> Report(string name, Dictionary<string, long> state)
         {
             return new List<string>
             {
@@ -154,22 +155,22 @@ namespace KKMlib
             File.AppendAllLines("KKM_" + serialNumber + ".txt", rows);
         }
 
-        private static Dictionary<string, int> Read(string serialNumber)
+        private static Dictionary<string, long> Read(string serialNumber)
         {
-            Dictionary<string, int> state = new Dictionary<string, int> { { "shift", 0 }, { "checks", 0 }, { "fd", 0 }, { "sales", 0 }, { "refunds", 0 }, { "inn", 0 } };
+            Dictionary<string, long> state = new Dictionary<string, long> { { "shift", 0 }, { "checks", 0 }, { "fd", 0 }, { "sales", 0 }, { "refunds", 0 }, { "inn", 0 } };
             string path = "KKM_" + serialNumber + ".state";
             if (File.Exists(path))
             {
                 foreach (string line in File.ReadAllLines(path))
                 {
                     string[] pair = line.Split('=');
-                    state[pair[0]] = int.Parse(pair[1]);
+                    state[pair[0]] = long.Parse(pair[1]);
                 }
             }
             return state;
         }
 
-        private static void Write(string serialNumber, Dictionary<string, int> state)
+        private static void Write(string serialNumber, Dictionary<string, long> state)
         {
             File.WriteAllLines("KKM_" + serialNumber + ".state", state.Select(p => p.Key + "=" + p.Value));
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -5,6 +6,7 @@ using System.Windows.Controls;
 using Expert.Kassa.Dialogs;
 using Expert.Kassa.Services;
 using Expert.Kassa.Types;
+using Expert.Kassa.Util;
 using Expert.Kassa.ViewModels;
 using Expert.Kassa.Views;
 
@@ -38,10 +40,17 @@ namespace MvvmStarter.Views
             processCaption.Text = caption;
             Thread thread = new Thread(() =>
             {
-                for (int counter = start; counter < count && !stopProcess; counter += step)
+                try
                 {
-                    string text = function(counter);
-                    Dispatcher.Invoke(() => processText.Text = text);
+                    for (int counter = start; counter < count && !stopProcess; counter += step)
+                    {
+                        string text = function(counter);
+                        Dispatcher.Invoke(() => processText.Text = text);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "MainView.StartProcess");
                 }
                 Dispatcher.Invoke(() =>
                 {
