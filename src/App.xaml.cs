@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows;
+using System.Windows.Threading;
 using Expert.Kassa.Model;
 using Expert.Kassa.Util;
 
@@ -28,6 +29,16 @@ namespace Expert.Kassa
             {
                 Logger.Error(ex, "App");
             }
+        }
+
+        /// <summary>
+        /// An exception no handler caught (a register fault rethrown to a menu command) is logged,
+        /// and the cashier stays in the program.
+        /// </summary>
+        private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            Logger.Error(e.Exception, "App");
+            e.Handled = true;
         }
     }
 }

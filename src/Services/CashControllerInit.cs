@@ -7,12 +7,12 @@ namespace Expert.Kassa.Services
     public partial class CashController
     {
         /// <summary>
-        /// Создает подключение к ККМ по настройкам кассы, если его еще нет
+        /// Создает подключение к ККМ по настройкам кассы, если его еще нет или оно разорвано (Disconnect после сбоя)
         /// </summary>
         /// <returns> Признак готовности ККМ </returns>
         private bool InitCashUtil(KassaSettings kassaSettings)
         {
-            if (cashUtil != null)
+            if (cashUtil != null && cashUtil.IsConnected)
             {
                 return true;
             }

@@ -4,6 +4,7 @@
 // register settings, registries of payments dated days_ago before the start) and lives in memory.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IdentityModel.Tokens.Jwt;
 using System.IO;
@@ -13,6 +14,7 @@ using System.Security.Claims;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -100,7 +102,9 @@ namespace CashboxServer
         private int Handle(HttpListenerRequest request, JToken body, out JToken reply)
         {
             string route = request.HttpMethod + " " + request.Url.AbsolutePath.Substring(basePath.Length).Trim('/');
-            Func<string, string> query = name => request.QueryString[name] ?? "";
+            // The client sends UTF-8 escapes; QueryString would decode them with the machine's code page on Windows.
+            NameValueCollection parameters = HttpUtility.ParseQueryString(request.Url.Query, Encoding.UTF8);
+            Func<string, string> query = name => parameters[name] ?? "";
             Match m;
 
             if (route == "POST api/login")
@@ -182,7 +186,11 @@ namespace CashboxServer
                     return Reply(404, new JObject { ["error_list"] = new JArray(new JObject { ["error"] = "Чек не найден." }) }, out reply);
                 }
                 JToken account = ById(data["accounts"], (string)check["account_id"]);
-                JArray payments = new JArray(check["payments"].Select(p => Payment((int)p["payment_type"], (int)p["source_id"], (int)p["source_type"], (decimal)p["amount"], account, check["method"])));
+                // A check posted from a registry has one line: its registry payment, printed non-cash (method 1)
+                JToken payment = ById(RegistryPayments(), (string)check["payment_id"]);
+                JArray payments = payment != null
+                    ? new JArray(Payment((int)payment["payment_type"], (int?)payment["service"] ?? 0, 0, (decimal)check["amount"], ById(data["accounts"], (string)payment["account"]), 1))
+                    : new JArray(check["payments"].Select(p => Payment((int)p["payment_type"], (int)p["source_id"], (int)p["source_type"], (decimal)p["amount"], account, check["method"])));
                 return Reply(200, new JObject { ["data"] = new JObject { ["amount"] = check["amount"], ["payments"] = payments }, ["shift"] = new JObject { ["id"] = check["cashshift"] } }, out reply);
             }
             if (route == "GET cashbox/registrs")
@@ -317,12 +325,12 @@ namespace CashboxServer
             JToken account;
             if (byRegistry)
             {
-                JToken payment = data["registries"].SelectMany(r => r["payments"]).FirstOrDefault(p => (string)p["id"] == (string)body["payment_id"]);
+                JToken payment = ById(RegistryPayments(), (string)body["payment_id"]);
                 if (payment == null)
                 {
                     return Reply(400, Errors("Платеж реестра не найден."), out reply);
                 }
-                payment["checked_shift"] = (int)body["check_type"] == 1 ? shift["id"] : null;
+                payment["checked_shift"] = (int)body["check_type"] == 2 ? null : shift["id"];
                 account = ById(data["accounts"], (string)payment["account"]);
             }
             else
@@ -470,7 +478,12 @@ namespace CashboxServer
             };
         }
 
-        private static JToken ById(JToken list, string id)
+        private IEnumerable<JToken> RegistryPayments()
+        {
+            return data["registries"].SelectMany(r => r["payments"]);
+        }
+
+        private static JToken ById(IEnumerable<JToken> list, string id)
         {
             return list.FirstOrDefault(item => (string)item["id"] == id);
         }

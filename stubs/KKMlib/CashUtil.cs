@@ -60,6 +60,7 @@ namespace KKMlib
         /// <summary> Номер последней закрытой смены </summary>
         public int GetSessionNo(string serialNumber)
         {
+            CheckConnected(serialNumber);
             return (int)Read(serialNumber)["shift"];
         }
 
@@ -89,6 +90,11 @@ namespace KKMlib
                 Print(serialNumber, new List<string> { "Отключение" });
             }
             connected.Clear();
+        }
+
+        public bool IsConnected
+        {
+            get { return connected.Count > 0; }
         }
 
         private Dictionary<string, string> PrintCheck(string serialNumber, string kind, List<string> headerRows, Dictionary<string, decimal> tariffs,
@@ -147,12 +153,18 @@ namespace KKMlib
 
         private void Print(string serialNumber, List<string> rows)
         {
+            CheckConnected(serialNumber);
+            rows.Insert(0, "---- " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
+            File.AppendAllLines("KKM_" + serialNumber + ".txt", rows);
+        }
+
+        /// <summary> Неподключенная ККМ ничего не отвечает </summary>
+        private void CheckConnected(string serialNumber)
+        {
             if (!connected.Contains(serialNumber))
             {
                 throw new InvalidOperationException("ККМ №" + serialNumber + " не подключена.");
             }
-            rows.Insert(0, "---- " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
-            File.AppendAllLines("KKM_" + serialNumber + ".txt", rows);
         }
 
         private static Dictionary<string, long> Read(string serialNumber)

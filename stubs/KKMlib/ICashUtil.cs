@@ -25,5 +25,7 @@ namespace KKMlib
         void PrintZReport(string serialNumber);
 
         void Disconnect();
+
+        bool IsConnected { get; }
     }
 }
