@@ -128,7 +128,7 @@ namespace Expert.Kassa.Dialogs {
 			if(dataAccount != null) {
 
 				nameOrgLabel.Content = account.Org_name;
-				flsTextBox.Text = account.Service_type;
+				flsTextBox.Text = account.Code;
 				addressTextBox.Text = account.Address;
 				FIOTextBox.Text = account.Payer;
 				GKULabelText.Content = dataAccount.Data.Balance;
@@ -399,6 +399,7 @@ namespace Expert.Kassa.Dialogs {
 					remainTextBox.Text = remainSum.ToString("0.00");
 				}
 				catch(Exception ex) {
+					remainTextBox.Text = "";
 					MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
 				}
 			}
@@ -426,12 +427,13 @@ namespace Expert.Kassa.Dialogs {
 				MessageBox.Show("Добавьте платёж.", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
 			}
-			if(sumPayTextBox.Text == "") {
+			if(sumPayTextBox.Text == "" || remainTextBox.Text == "") {
 				MessageBox.Show("Укажите сумму принятых средств.", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
 			}
-			// Relies on the change box having been filled by SetRemainTextBoxText; an accepted
-			// amount below the total leaves a negative value here.
+			// Relies on the change box having been filled by SetRemainTextBoxText, which empties it
+			// when the accepted amount is not a number; an accepted amount below the total leaves
+			// a negative value here.
 			if(ConvertToDecimal(remainTextBox.Text) < 0) {
 				MessageBox.Show("Сдача не может быть отрицательной.", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;

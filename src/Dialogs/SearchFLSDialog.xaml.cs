@@ -270,8 +270,11 @@ namespace Expert.Kassa.Dialogs
 
 		private void accountsListDataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
-			// Closes with true even if the double click was not on a row, so Account can be null.
-			DialogResult = true;
+			// A double click off the rows, with nothing selected, leaves the dialog open.
+			if (accountsListDataGrid.SelectedItem is Accounts)
+			{
+				DialogResult = true;
+			}
 		}
 
 		private void CancelButton_Click(object sender, RoutedEventArgs e)

@@ -42,6 +42,7 @@ namespace Expert.Kassa.Dialogs
 		/// </summary>
 		private PeriodService periodService;
 		private DataReestrList reestrList;
+		private int reloadNo;
 
 		/// <summary>
 		/// Сторнирование или нет
@@ -119,9 +120,9 @@ namespace Expert.Kassa.Dialogs
 				}
 			}
 
-			// Closes with true even with no row selected; DataPaimentsReestr then keeps its
-			// previous value, null on first use.
-			DialogResult = true;
+			// Closes with false when no row is selected or the payments could not be loaded, so
+			// callers can treat the result as cancel.
+			DialogResult = dataPaimentsReestr != null;
 		}
 
 
@@ -150,13 +151,18 @@ namespace Expert.Kassa.Dialogs
 		private async void GetListReestrsAsync(CurrentPeriod selPeriod, string token, string serviceType)
 		{
 			busyIndicator.IsBusy = true;
-			// Overlapping reloads from both combos can finish out of order; the last to complete
-			// fills the grid.
+			// Overlapping reloads from both combos can finish out of order; only the last one
+			// started fills the grid and clears the busy indicator.
+			int no = ++reloadNo;
 			reestrList = null;
 			DataReestrList data = await Task.Run(() =>
 			{
 				return MelviNia.GetListReestrs(idCash.ToString(), selPeriod, with_check, token, serviceType);
 			});
+			if (no != reloadNo)
+			{
+				return;
+			}
 			reestrList = data;
 			// A null result leaves the previous rows in the grid.
 			FillDataGrid(reestrList);

@@ -169,8 +169,8 @@ namespace Expert.Kassa.Dialogs
                                 }
                                 else
                                 {
-                                    // A service failure closes the dialog with false and no
-                                    // message, because the save helpers swallow the exception.
+                                    // The save helpers show a service failure, then the dialog
+                                    // closes with false.
                                     DialogResult = false;
                                 }
                             }
@@ -208,18 +208,21 @@ namespace Expert.Kassa.Dialogs
         }
 
         /// <summary>
-        /// Returns false instead of throwing when the token check or the create call fails.
+        /// Shows the failure and returns false instead of throwing when the token check or the
+        /// create call fails.
         /// </summary>
         private bool SaveKassaSattings(KKMDevice device, int cashBoxId, string typeKKM)
         {
             try
             {
                 string token = WebTokensWorker.CheckToken();
-                MelviNia.CreateKassaSettings(device, cashBoxId, typeKKM, token);
+                if (MelviNia.CreateKassaSettings(device, cashBoxId, typeKKM, token) == null)
+                    throw new Exception(MelviNia.Error.Error_list[0]);
                 return true;
             }
             catch(Exception ex)
             {
+                MessageBox.Show("Ошибка сохранения настройки : " + ex.Message, "Ошибка!", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
         }
@@ -232,11 +235,13 @@ namespace Expert.Kassa.Dialogs
                 // not used afterwards.
                 CashService.CashUtil = null;
                 string token = WebTokensWorker.CheckToken();
-                MelviNia.UpdateKassaSettings(device, cashBoxId, typeKKM, token);
+                if (MelviNia.UpdateKassaSettings(device, cashBoxId, typeKKM, token) == null)
+                    throw new Exception(MelviNia.Error.Error_list[0]);
                 return true;
             }
             catch (Exception ex)
             {
+                MessageBox.Show("Ошибка сохранения настройки : " + ex.Message, "Ошибка!", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
         }

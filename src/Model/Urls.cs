@@ -1,5 +1,6 @@
 using Expert.Kassa.Types;
 using System.Configuration;
+using System.Globalization;
 namespace Expert.Kassa.Model
 {
     static class Urls
@@ -34,7 +35,7 @@ namespace Expert.Kassa.Model
 
         //Запросы в работе
         public static string GetPaymentDistributions(long accountId, decimal sumPay)
-        { return string.Format("{0}/{1}/?amount={2}", PaymentDistributions, accountId, sumPay.ToString("F")); }
+        { return string.Format("{0}/{1}/?amount={2}", PaymentDistributions, accountId, sumPay.ToString("F", CultureInfo.InvariantCulture)); }
 
         /// <summary>
         /// Arguments go into the query without escaping, so values with &amp; or spaces change the

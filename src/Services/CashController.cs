@@ -14,7 +14,7 @@ namespace Expert.Kassa.Services
     {
         /// <summary>
         /// Every print and report path calls InitCashUtil before using this field; the catch blocks
-        /// in the pay methods call Disconnect on it directly.
+        /// in the pay methods call Disconnect on it, the registry ones only once it is created.
         /// </summary>
         ICashUtil cashUtil;
         KassaSettings kassaSettings;
@@ -32,10 +32,6 @@ namespace Expert.Kassa.Services
 
         RegistrWorker registrWorker = new RegistrWorker();
         
-        /// <summary>
-        /// Settings given here are used by FillHeaderCheck, while the print methods use the
-        /// settings passed to each call.
-        /// </summary>
         public CashController(KassaSettings kassaSettings = null)
         {
             this.kassaSettings = kassaSettings;
@@ -91,7 +87,7 @@ namespace Expert.Kassa.Services
             {
                 Logger.Error(ex.Message, "CashController");
                 MessageBox.Show("Общий сбой при печати чека. " + ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                cashUtil.Disconnect();
+                cashUtil?.Disconnect();
                 // The original exception is logged and shown, then replaced by a bare Exception,
                 // so callers only learn that the operation failed.
                 throw new Exception();
@@ -117,7 +113,7 @@ namespace Expert.Kassa.Services
             {
                 Logger.Error(ex.Message, "CashController");
                 MessageBox.Show("Общий сбой при печати чека. " + ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                cashUtil.Disconnect();
+                cashUtil?.Disconnect();
                 throw new Exception();
             }
         }
@@ -244,7 +240,7 @@ namespace Expert.Kassa.Services
                     Logger.Error(ex.InnerException.Message, "CashController InnerException");
                 Logger.Error(ex.Source, "CashController InnerException");
                 MessageBox.Show("Общий сбой при печати чека. " + ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                cashUtil.Disconnect();
+                cashUtil?.Disconnect();
                 throw new Exception();
             }
         }
@@ -435,11 +431,7 @@ namespace Expert.Kassa.Services
             return shortPaids;
         }
 
-        /// <summary>
-        /// Uses the constructor's kassaSettings, not the ones passed to PrintCash, so it throws if
-        /// the controller was built without settings.
-        /// </summary>
-        private List<string> FillHeaderCheck(List<string> headerRows, long fls, string companyText, string address, DataTable kassaAddr)
+        private List<string> FillHeaderCheck(KassaSettings kassaSettings, List<string> headerRows, long fls, string companyText, string address, DataTable kassaAddr)
         {
             //Заголовок
             headerRows.Add("=====================================");
@@ -479,7 +471,7 @@ namespace Expert.Kassa.Services
         {
             InitCashUtil(kassaSettings);
             List<string> headerRows = new List<string>();
-            headerRows = FillHeaderCheck(headerRows, fls, companyText, address, kassaAddr);
+            headerRows = FillHeaderCheck(kassaSettings, headerRows, fls, companyText, address, kassaAddr);
 
             Dictionary<string, decimal> tariffs = new Dictionary<string, decimal>();
             Dictionary<string, int> depTariffs = new Dictionary<string, int>();
@@ -562,9 +554,7 @@ namespace Expert.Kassa.Services
                 }
                 else
                 {
-                    // The fallback label uses accountId in the suffix, while the distribution
-                    // lines use fls.
-                    paids.Add(new CashPaid() { Type = CashPaidType.PaidGKU, PaidSum = cashPaidSum, TypePaid = paidType, TypeName = typeName + " (ЛС:" + accountId.ToString().Trim() + ")", Vat = 20 }); // Применение НДС 20 %
+                    paids.Add(new CashPaid() { Type = CashPaidType.PaidGKU, PaidSum = cashPaidSum, TypePaid = paidType, TypeName = typeName + " (ЛС:" + fls.ToString().Trim() + ")", Vat = 20 }); // Применение НДС 20 %
                 }
             }
             else if (paidType == 2) // Пени

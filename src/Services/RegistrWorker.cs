@@ -23,14 +23,19 @@ namespace Expert.Kassa.Services
             {
                 // CreateSubKey opens the key or creates it if absent, so reads work on first run;
                 // a missing value yields an empty string rather than null.
-                RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName);
-                if (key.GetValue(registrLoginValueName) == null) return String.Empty;
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName))
+                {
+                    if (key.GetValue(registrLoginValueName) == null) return String.Empty;
 
-                return key.GetValue(registrLoginValueName).ToString();
+                    return key.GetValue(registrLoginValueName).ToString();
+                }
             }
             set
             {
-                Registry.CurrentUser.CreateSubKey(registrKeyName).SetValue(registrLoginValueName, value);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName))
+                {
+                    key.SetValue(registrLoginValueName, value);
+                }
             }
         }
 
@@ -38,15 +43,20 @@ namespace Expert.Kassa.Services
         {
             get
             {
-                RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName);
-                if (key.GetValue(registrLastLoginValueName) == null)
-                    return String.Empty;
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName))
+                {
+                    if (key.GetValue(registrLastLoginValueName) == null)
+                        return String.Empty;
 
-                return key.GetValue(registrLastLoginValueName).ToString();
+                    return key.GetValue(registrLastLoginValueName).ToString();
+                }
             }
             set
             {
-                Registry.CurrentUser.CreateSubKey(registrKeyName).SetValue(registrLastLoginValueName, value);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName))
+                {
+                    key.SetValue(registrLastLoginValueName, value);
+                }
             }
         }
 
@@ -80,13 +90,18 @@ namespace Expert.Kassa.Services
         {
             get
             {
-                RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName);
-                if (key.GetValue(registrAppDirValueName) == null) return String.Empty;
-                return key.GetValue(registrAppDirValueName).ToString();
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName))
+                {
+                    if (key.GetValue(registrAppDirValueName) == null) return String.Empty;
+                    return key.GetValue(registrAppDirValueName).ToString();
+                }
             }
             set
             {
-                Registry.CurrentUser.CreateSubKey(registrKeyName).SetValue(registrAppDirValueName, value);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registrKeyName))
+                {
+                    key.SetValue(registrAppDirValueName, value);
+                }
             }
         }
     }

@@ -23,10 +23,9 @@ namespace Expert.Kassa.Services
 
             JwtSecurityToken jwt = new JwtSecurityToken(token);
             SecurityToken testJwtrefref = jwt;
-            // ValidTo is in UTC while DateTime.Now is local time, so the margin is shifted by the
-            // machine's offset from UTC.
+            // ValidTo is in UTC, so it is compared with the current UTC time.
             DateTime dt = testJwtrefref.ValidTo;
-            DateTime dtNow = DateTime.Now;
+            DateTime dtNow = DateTime.UtcNow;
             // An already expired token gives a negative difference and is also renewed.
             if (dt - dtNow < lastMinTimeToken)
             {

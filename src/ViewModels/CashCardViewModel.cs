@@ -63,9 +63,8 @@ namespace Expert.Kassa.ViewModels
 
         private List<CashCheck> currentCashCheck = new List<CashCheck>();
         /// <summary>
-        /// Shared by every batch run. It is cleared by a failed step and is never set back to true
-        /// in this class, so after one failure later runs report no progress text and EndProcess
-        /// shows no success message.
+        /// Shared by every batch run. It is cleared by a failed step and set back to true by
+        /// EndProcess, so each run starts anew.
         /// </summary>
         private bool ifCorrectOperation = true;
         /// <summary>
@@ -678,6 +677,7 @@ namespace Expert.Kassa.ViewModels
             FillGrid();
             if (ifCorrectOperation)
                 MessageBox.Show("Платежи проведены!");
+            ifCorrectOperation = true;
 
         }
 

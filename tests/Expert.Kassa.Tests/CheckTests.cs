@@ -31,6 +31,10 @@ namespace Expert.Kassa.Tests
             Assert.Contains("КАССОВЫЙ ЧЕК №1 ПРИХОД", Journal(settings));
             Assert.Contains("Платеж по пени (ЛС:1000101) = 20.30", Journal(settings));
             Assert.Contains("ИТОГ = 1470.30", Journal(settings));
+
+            // A controller built without settings prints with those passed to Pay
+            Sell(new CashController(), settings, shift, account);
+            Assert.Equal(2, Checks(shift.Id).Count);
         }
 
         [Fact]

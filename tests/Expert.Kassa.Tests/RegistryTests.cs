@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Expert.Kassa.Model;
 using Expert.Kassa.Services;
 using Expert.Kassa.Types;
 using Newtonsoft.Json.Linq;
@@ -28,6 +30,18 @@ namespace Expert.Kassa.Tests
             Assert.All(refund, c => Assert.Equal(3, (int)c["check_type"]));
             Assert.Equal(-300m, refund.Sum(c => (decimal)c["amount"]));
             Assert.Contains("Замена счетчика = 500.00", Journal(settings));
+
+            // The sum to distribute goes with a point under a culture with a decimal comma too
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                Assert.EndsWith("/101/?amount=1200.50", Urls.GetPaymentDistributions(101, 1200.5m));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

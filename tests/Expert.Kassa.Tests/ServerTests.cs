@@ -35,7 +35,19 @@ namespace Expert.Kassa.Tests
             XMLWorker.WriteToken(new Token { ID = token.ID, User = token.User, Access = nearExpiry, Refresh = token.Refresh });
             ApplicationState.SetValue("currentUser", "ivanova");
 
-            string access = WebTokensWorker.CheckAndUpdateToken(nearExpiry, token.Refresh);
+            // West of UTC local time lags behind the token's UTC expiry
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            string access;
+            try
+            {
+                access = WebTokensWorker.CheckAndUpdateToken(nearExpiry, token.Refresh);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", null);
+                TimeZoneInfo.ClearCachedData();
+            }
 
             Assert.NotEqual(nearExpiry, access);
             Assert.Equal(access, XMLWorker.ReadToken("ivanova"));
