@@ -246,10 +246,10 @@ namespace Expert.Kassa.Dialogs {
 				});
 			}
 			else if(paidType == 3 && typeName == "Гос. пошлина") {
-				RemovePaidByType(CashPaidType.PaidlegalСosts, typeName);
+				RemovePaidByType(CashPaidType.PaidLegalCosts, typeName);
 				paids.Add(new CashPaid {
 					IdCashPaid = ++counterForListPaids,
-					Type = CashPaidType.PaidlegalСosts,
+					Type = CashPaidType.PaidLegalCosts,
 					Source_type = 1,
 					PaidSum = cashPaidSum,
 					TypePaid = paidType,
@@ -258,10 +258,10 @@ namespace Expert.Kassa.Dialogs {
 				});
 			}
 			else if(paidType == 3 && typeName == "Юр. услуги") {
-				RemovePaidByType(CashPaidType.PaidlegalСosts, typeName);
+				RemovePaidByType(CashPaidType.PaidLegalCosts, typeName);
 				paids.Add(new CashPaid {
 					IdCashPaid = ++counterForListPaids,
-					Type = CashPaidType.PaidlegalСosts,
+					Type = CashPaidType.PaidLegalCosts,
 					Source_type = 2,
 					PaidSum = cashPaidSum,
 					TypePaid = paidType,
@@ -353,7 +353,7 @@ namespace Expert.Kassa.Dialogs {
 			}
 		}
 
-		private void addLegalPaidButtonе_Click(object sender, RoutedEventArgs e) {
+		private void addLegalPaidButton_Click(object sender, RoutedEventArgs e) {
 			using(CashPayLegalDialog cashPayLegalDialog = new CashPayLegalDialog(dataAccount)) {
 				if((bool)cashPayLegalDialog.ShowDialog()) {
 					if(cashPayLegalDialog.SumPay > 0) {

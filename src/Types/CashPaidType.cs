@@ -7,7 +7,7 @@ namespace Expert.Kassa.Types
     {
         PaidGKU = 1,
         PaidPeni = 2,
-        PaidlegalСosts = 3,
+        PaidLegalCosts = 3,
         PaidOther = 4,
     }
 }

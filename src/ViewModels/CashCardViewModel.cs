@@ -205,13 +205,13 @@ namespace Expert.Kassa.ViewModels
             }
         }
 
-        public string СhangePaid
+        public string ChangePaid
         {
             get { return changePaid; }
             set
             {
                 changePaid = value;
-                OnPropertyChanged("СhangePaid");
+                OnPropertyChanged("ChangePaid");
             }
         }
 
@@ -445,7 +445,7 @@ namespace Expert.Kassa.ViewModels
                 {
                     cashPaids.Add(new CashPaid()
                     {
-                        Type = CashPaidType.PaidlegalСosts,
+                        Type = CashPaidType.PaidLegalCosts,
                         Source_type = 1,
                         PaidSum = payment.Amount,
                         TypePaid = 3,
@@ -457,7 +457,7 @@ namespace Expert.Kassa.ViewModels
                 {
                     cashPaids.Add(new CashPaid()
                     {
-                        Type = CashPaidType.PaidlegalСosts,
+                        Type = CashPaidType.PaidLegalCosts,
                         Source_type = 2,
                         PaidSum = payment.Amount,
                         TypePaid = 3,
@@ -507,7 +507,7 @@ namespace Expert.Kassa.ViewModels
 
                             SumLastCheck = checkParamsData.Data.Amount.ToString("0.00");
                             GetPaid = checkParamsData.Data.Amount.ToString("0.00");
-                            СhangePaid = (checkParamsData.Data.Amount - checkParamsData.Data.Amount).ToString("0.00");
+                            ChangePaid = (checkParamsData.Data.Amount - checkParamsData.Data.Amount).ToString("0.00");
 
                             //Обновление списка чеков.
                             FillGrid();
@@ -543,7 +543,7 @@ namespace Expert.Kassa.ViewModels
                             GetPaid = checkDialog.CashPaidSum.ToString("0.00");
                             // Change equals cash given minus the receipt total. Example: 500.00
                             // given against 437.20 gives 62.80.
-                            СhangePaid = (checkDialog.CashPaidSum - checkDialog.CashTotalSum).ToString("0.00");
+                            ChangePaid = (checkDialog.CashPaidSum - checkDialog.CashTotalSum).ToString("0.00");
 
                             //Обновление списка чеков.
                             FillGrid();
@@ -705,9 +705,9 @@ namespace Expert.Kassa.ViewModels
         /// A receipt with ColorRow == 2 counts as not yet on the server. While any exists, only
         /// re-sending is offered: posting and cancelling registries are hidden.
         /// </summary>
-        private void SetVisibleButtonsFromHaveChackLocalDB(List<CashCheck> сurrentCashCheck)
+        private void SetVisibleButtonsFromHaveChackLocalDB(List<CashCheck> cashChecks)
         {
-            bool isHaveNotLoadChekcs = IsHaveNotLoadChekcs(сurrentCashCheck);
+            bool isHaveNotLoadChekcs = IsHaveNotLoadChekcs(cashChecks);
             //Кнопка загрузки чеков в локальную БД
             LoadChecksToDBButton = isHaveNotLoadChekcs;
             //Кнопка проведения реестров

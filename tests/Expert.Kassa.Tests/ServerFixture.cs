@@ -93,7 +93,7 @@ namespace Expert.Kassa.Tests
                 .Select(d => new CashPaid { Type = CashPaidType.PaidGKU, Source_type = -1, PaidSum = d.amount, TypePaid = 1, TypeName = d.service_name, Vat = (int)d.wat }).ToList();
             TypeOtherPaid other = MelviNia.GetListTypeOtherPaid(token, shift.Cashbox.Org).Data[0];
             paids.Add(new CashPaid { Type = CashPaidType.PaidPeni, Source_type = -1, PaidSum = 20.30m, TypePaid = 2, TypeName = "Платеж по пени" });
-            paids.Add(new CashPaid { Type = CashPaidType.PaidlegalСosts, Source_type = 1, PaidSum = 300m, TypePaid = 3, TypeName = "Гос. пошлина" });
+            paids.Add(new CashPaid { Type = CashPaidType.PaidLegalCosts, Source_type = 1, PaidSum = 300m, TypePaid = 3, TypeName = "Гос. пошлина" });
             paids.Add(new CashPaid { Type = CashPaidType.PaidOther, Source_type = -1, PaidSum = 150m, TypePaid = 4, TypeName = other.Name, TypeOtherPaid = other.Id });
             controller.Pay(settings, account.Id, Convert.ToInt64(account.Code), account.Org_name, account.Address, new DataTable(), paids, 0, 1500m, 1470.30m, "", 0, shift.Id, DateTime.Now.Date, "");
             return paids;
