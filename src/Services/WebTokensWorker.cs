@@ -3,7 +3,6 @@ using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Windows;
 using Expert.Kassa.Util;
-using Microsoft.IdentityModel.Tokens;
 
 namespace Expert.Kassa.Services
 {
@@ -22,9 +21,8 @@ namespace Expert.Kassa.Services
         {
 
             JwtSecurityToken jwt = new JwtSecurityToken(token);
-            SecurityToken testJwtrefref = jwt;
             // ValidTo is in UTC, so it is compared with the current UTC time.
-            DateTime dt = testJwtrefref.ValidTo;
+            DateTime dt = jwt.ValidTo;
             DateTime dtNow = DateTime.UtcNow;
             // An already expired token gives a negative difference and is also renewed.
             if (dt - dtNow < lastMinTimeToken)

@@ -686,15 +686,13 @@ namespace Expert.Kassa.ViewModels
         /// </summary>
         private void FillGrid()
         {
-            decimal cashGcomSum = 0m;
             string token = WebTokensWorker.CheckToken();
             List<CashCheck> cashChecks = MelviNia.GetCashChecks(cashList.Id, token);
             if (cashChecks != null)
             {
                 CurrentCashCheck = cashChecks;
                 int count = CurrentCashCheck.Count;
-                cashGcomSum = SumCash(CurrentCashCheck);
-                SumChecks = cashGcomSum.ToString("0.00");
+                SumChecks = SumCash(CurrentCashCheck).ToString("0.00");
                 CountCheck = count.ToString();
 
                 SetVisibleButtonsFromHaveChackLocalDB(CurrentCashCheck);
