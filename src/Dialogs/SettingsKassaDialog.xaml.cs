@@ -23,18 +23,18 @@ namespace Expert.Kassa.Dialogs
 
             if (this.kassaSetting != null)
             {
-                int iut = 0;
+                int index = 0;
                 if (dataKassa != null)
                 {
                     foreach (var cs in dataKassa.Data)
                     {
                         // The combo is bound to dataKassa.Data in this same order, so the running
-                        // counter iut equals the item's index in the combo.
+                        // index matches the item's position in the combo.
                         if (cs.Id == this.kassaSetting.Setting.Cashbox)
                         {
-                            kassaNameCombo.SelectedIndex = iut;
+                            kassaNameCombo.SelectedIndex = index;
                         }
-                        iut++;
+                        index++;
                     }
                 }
                 // Setting the type text raises typeKKMCombo_SelectionChanged, which clears the
@@ -117,7 +117,7 @@ namespace Expert.Kassa.Dialogs
             {
                 // The check is on the display text, so "ШТРИХ" and "АТОЛ" must match the item
                 // contents in the XAML.
-                string typekkm = Convert.ToString(typeKKMCombo.Text);
+                string typekkm = typeKKMCombo.Text;
                 if (typekkm == "")
                 {
                     MessageBox.Show("Тип ККМ не указан!", "Сообщение!", MessageBoxButton.OK,

@@ -1263,18 +1263,18 @@ account_id, payments, method, return_check, description, null, null);
                 // current time. The comma in the amount becomes a dot so the text matches the
                 // server format, for example "12,50" becomes "12.50" under a comma-decimal
                 // culture.
-                CashCheck checks = new CashCheck(item.Id, DateTime.Now.ToString(), item.DateUpdate.ToString(), DateTime.Now.ToString(), "",
+                CashCheck check = new CashCheck(item.Id, DateTime.Now.ToString(), item.DateUpdate.ToString(), DateTime.Now.ToString(), "",
                     "", "", item.Check_number, item.Amount.ToString().Replace(",", "."), item.Check_type, item.Rn_kkt, item.Fn, item.Fd, item.Fp, item.Inn,
                     new User("", 0, "", new CurrentPeriod(item.DateUpdate.ToString(), item.DateUpdate.ToString())), item.Cashshift, item.Description, item.Type_payment, item.Apartment_type);
                 // ColorRow 2 marks rows that came from the local database and have not reached the
                 // server.
-                checks.ColorRow = 2;
-                checks.Payment_id = item.Payment_id;
-                checks.Payment_type = item.Payment_type;
-                checks.Account_id = item.Account_id;
-                checks.Method = item.Method;
-                checks.Return_check = item.Return_check;
-                cashChecks.Add(checks);
+                check.ColorRow = 2;
+                check.Payment_id = item.Payment_id;
+                check.Payment_type = item.Payment_type;
+                check.Account_id = item.Account_id;
+                check.Method = item.Method;
+                check.Return_check = item.Return_check;
+                cashChecks.Add(check);
             }
             return cashChecks;
         }
@@ -1303,9 +1303,9 @@ account_id, payments, method, return_check, description, null, null);
                 ApplicationContext db = new ApplicationContext();
                 // Cheque is given the current time as its update date. GetDataFromLocalDB later
                 // shows this time for the unsent check.
-                Cheque chequesList = new Cheque(check_number, amount, check_type, rn_kkt, fn, fd, fp, inn, cashshift,
+                Cheque cheque = new Cheque(check_number, amount, check_type, rn_kkt, fn, fd, fp, inn, cashshift,
                     payment_id, payment_type, DateTime.Now, description, type_payment, apartment_type);
-                db.Cheques.Add(chequesList);
+                db.Cheques.Add(cheque);
                 db.SaveChanges();
             }
             catch (Exception ex)
@@ -1339,17 +1339,17 @@ account_id, payments, method, return_check, description, null, null);
             try
             {
                 ApplicationContext db = new ApplicationContext();
-                Cheque chequesList = new Cheque(check_number, amount, check_type, rn_kkt, fn, fd, fp, inn, cashshift,
+                Cheque cheque = new Cheque(check_number, amount, check_type, rn_kkt, fn, fd, fp, inn, cashshift,
                     0, 0, DateTime.Now, description, type_payment, apartment_type);
-                chequesList.Account_id = account_id;
-                chequesList.Method = method;
-                chequesList.Return_check = return_check;
-                db.Cheques.Add(chequesList);
+                cheque.Account_id = account_id;
+                cheque.Method = method;
+                cheque.Return_check = return_check;
+                db.Cheques.Add(cheque);
                 db.SaveChanges();
                 // The new row is found again by check number and shift, taking the first match.
                 // This relies on a check number not repeating within a shift in the local table.
-                Cheque a = db.Cheques.Where(o => o.Check_number == check_number && o.Cashshift == cashshift).FirstOrDefault();
-                if (a != null)
+                Cheque stored = db.Cheques.Where(o => o.Check_number == check_number && o.Cashshift == cashshift).FirstOrDefault();
+                if (stored != null)
                 {
                     foreach (var item in payments)
                     {
@@ -1357,7 +1357,7 @@ account_id, payments, method, return_check, description, null, null);
                         // Payments_id links each payment row to the local cheque id.
                         // DelSimpleCheckFromLocalDB and GetPaymentsCheckFromLocalDB both rely on
                         // this link.
-                        simplePayment.Payments_id = a.Id;
+                        simplePayment.Payments_id = stored.Id;
                         simplePayment.Payment_type = item.payment_type;
                         simplePayment.Amount = item.amount;
                         simplePayment.Source = item.source_id;
@@ -1386,8 +1386,8 @@ account_id, payments, method, return_check, description, null, null);
         {
             ApplicationContext db = new ApplicationContext();
             // The row is looked up by local id; the result is passed straight to Remove.
-            Cheque checks = db.Cheques.Where(o => o.Id == id).FirstOrDefault();
-            db.Cheques.Remove(checks);
+            Cheque cheque = db.Cheques.Where(o => o.Id == id).FirstOrDefault();
+            db.Cheques.Remove(cheque);
             db.SaveChanges();
         }
 
@@ -1407,8 +1407,8 @@ account_id, payments, method, return_check, description, null, null);
             }
             db.SaveChanges();
             // The cheque row is removed in a separate save, after its payments.
-            Cheque checks = db.Cheques.Where(o => o.Id == id).FirstOrDefault();
-            db.Cheques.Remove(checks);
+            Cheque cheque = db.Cheques.Where(o => o.Id == id).FirstOrDefault();
+            db.Cheques.Remove(cheque);
             db.SaveChanges();
         }
 
